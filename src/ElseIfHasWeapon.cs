@@ -1,0 +1,15 @@
+using Fungus;
+using UnityEngine;
+
+[CommandInfo("Hammer Song",
+			 "Else If Has Weapon",
+			 "Check if there's a specific weapon in the inventory.")]
+public class ElseIfHasWeapon : IfHasWeapon
+{
+	/// <summary>
+	/// Makes Fungus treat this as an else-if branch of the preceding condition.
+	/// </summary>
+	protected override bool		IsElseIf { get { return true; } }
+
+	public override bool CloseBlock() { return true; }
+}
