@@ -19,7 +19,7 @@ public struct WeaponPartResult : Result
     /// The overall grade is the worse of the two stage grades, by enum value.
     /// </summary>
     public Weapon.Grade Grade => (Weapon.Grade) Mathf.Min ((int) SmithingGrade, (int) SharpeningGrade);
-    public bool IsSharp => SmithingGrade > Weapon.Grade.Bad && SharpeningGrade > Weapon.Grade.Bad;
+    public bool IsSharp => SmithingGrade > Weapon.Grade.None && SharpeningGrade > Weapon.Grade.None;
 }
 
 public struct WeaponResult : Result
