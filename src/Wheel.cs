@@ -116,8 +116,7 @@ public class Wheel : MonoBehaviour
             // zero.
             decelerationRate = 20;
 
-            // Relies on Update to drive the speed down; speed is never clamped, so it ends
-            // slightly below zero.
+            // Relies on Update to drive the speed down; it stops at zero.
             while (currentSpeed.Value > 0)
             {
                 yield return null;
@@ -170,9 +169,8 @@ public class Wheel : MonoBehaviour
         {
             currentSpeed.Value += SpeedIncrement;
         }
-        // Speed keeps dropping below zero while idle; a tap then has to climb back over that debt
-        // first.
-        currentSpeed.Value -= Deceleration * decelerationRate * Time.deltaTime; // Player has to spam space to keep the wheel going.
+        // Speed stops at zero while idle, so a tap always starts the wheel.
+        currentSpeed.Value = Mathf.Max(currentSpeed.Value - Deceleration * decelerationRate * Time.deltaTime, 0); // Player has to spam space to keep the wheel going.
 
         // Set by the mode change coroutine once the wheel has stopped, so the slide starts on the
         // main thread in Update.
