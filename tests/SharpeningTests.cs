@@ -10,7 +10,7 @@ public class SharpeningTests : EngineTest
     readonly FloatReference speed = new FloatReference(), size = new FloatReference();
     readonly IntReference mode = new IntReference(), sizeFlag = new IntReference();
     readonly BoolGameEvent sharpening, success;
-    readonly AudioClip[] empty = Clips("e"), sharpen = Clips("s"), polish = Clips("p");
+    readonly AudioClip[] empty, sharpen, polish;
     Wheel wheel;
     Piece piece;
     WheelModeButton modeButton;
@@ -35,6 +35,7 @@ public class SharpeningTests : EngineTest
 
     public SharpeningTests()
     {
+        (empty, sharpen, polish) = (Clips("e"), Clips("s"), Clips("p"));
         sharpening = ScriptableObject.CreateInstance<BoolGameEvent>();
         success = ScriptableObject.CreateInstance<BoolGameEvent>();
         var modeChange = ScriptableObject.CreateInstance<IntGameEvent>();
@@ -113,6 +114,7 @@ public class SharpeningTests : EngineTest
         Assert.Equal(32, material.GetInt("_ArraySize"));
         Run(Done(material, "_PolishIntensity"));
         Assert.True(wheel.GetComponentInChildren<ParticleSystem>().isPlaying);
+        Assert.True(graphics.GetComponentInChildren<SpriteRenderer>().sharedMaterial.GetVector("_Offset").y > 0);
         Assert.False(validate.gameObject.activeSelf);
 
         modeButton.Click(0);
@@ -130,18 +132,25 @@ public class SharpeningTests : EngineTest
     public void SpeedStopsAtZeroAndSizeOrModeChangesWaitForTheWheelToStop()
     {
         Open("Weapons/Sword/Blade");
+        var sparks = wheel.GetComponentInChildren<ParticleSystem>();
         Run(() => Time.time > 3f && speed.Value == 0f, false);
+        sharpening.Raise(true);
+        Assert.False(sparks.isPlaying);
         Host.PressButton("Wheel");
         Host.Frame(0.1f);
         Assert.Equal(18.4f, speed.Value, 3);
-        Assert.False(wheel.GetComponentInChildren<ParticleSystem>().isPlaying);
+        sharpening.Raise(true);
+        Assert.True(sparks.isPlaying);
+        Run(() => speed.Value == 0f, false);
+        Assert.False(sparks.isPlaying);
 
+        Run(() => speed.Value > 100f);
         wheel.ChangeSize(2);
         Host.ReleaseButton("Wheel");
         Host.PressButton("Wheel");
         Host.Frame(0.01f);
         Assert.Equal((20f, 0f), (size.Value, frame.position.x));
-        Assert.True(speed.Value < 18.4f && !Game.Inputs.Gameplay && Active("SmallWheel"));
+        Assert.True(speed.Value < 100f && !Game.Inputs.Gameplay && Active("SmallWheel"));
         Run(() => Game.Inputs.Gameplay, false);
         Assert.True(Active("BigWheel") && !Active("SmallWheel"));
 
@@ -155,5 +164,61 @@ public class SharpeningTests : EngineTest
         Assert.True(graphics.position.x is > 0 and < 18 && !Game.Inputs.Gameplay);
         Run(() => Game.Inputs.Gameplay, false);
         Assert.Equal(18f, graphics.position.x);
+    }
+
+    [Fact]
+    public void FlippingShowsTheOtherFace()
+    {
+        var material = Open("Weapons/Sword/Blade");
+        Run(() => material.GetFloatArray("_PolishIntensity").Min() < 0.5f);
+        Host.ReleaseMouse(1);
+        Host.Frame();
+        var ground = material.GetFloatArray("_PolishIntensity");
+        Host.PressButton("Flip Piece");
+        Host.Frames(2);
+        Assert.All(material.GetFloatArray("_PolishIntensity"), v => Assert.Equal(1f, v));
+        Host.ReleaseButton("Flip Piece");
+        Host.PressButton("Flip Piece");
+        Host.Frames(2);
+        Assert.Equal(ground, material.GetFloatArray("_PolishIntensity"));
+    }
+
+    [Fact]
+    public void PolishOnlyPartDropsTheModeButtonAndNeedsNoSharpening()
+    {
+        var texture = Resources.Load<Sprite>("Sprites/Placeholder").texture;
+        texture.SetPixels(Enumerable.Range(0, 64 * 16).Select(i => i % 64 < 32 ? Color.clear : Color.white).ToArray());
+        var material = Open("Weapons/Spear/Body");
+        Assert.Equal(Enumerable.Range(0, 32).Select(i => i < 16 ? 0f : 1f), material.GetFloatArray("_PolishIntensity"));
+        Assert.True(modeButton == null);
+        Run(() => validate.gameObject.activeSelf);
+        Assert.Equal((Weapon.Grade.Good, 1), (piece.Grade, mode.Value));
+        Assert.All(material.GetFloatArray("_SharpenIntensity"), v => Assert.Equal(1f, v));
+    }
+
+    [Fact]
+    public void SoundCrossfadesBySpeedBandAndGrindingBringsInTheModesSound()
+    {
+        Open("Weapons/Sword/Blade");
+        wheel.Deceleration = 0;
+        float Volume(AudioClip clip) => wheel.GetComponents<AudioSource>().Where(s => s.isPlaying && s.clip == clip).Sum(s => s.volume);
+        void Hold(float value)
+        {
+            speed.Value = value;
+            Host.Frames(21, 0.1f);
+        }
+        Hold(100);
+        Assert.Equal((1f, 0f), (Volume(empty[0]), Volume(polish[0])));
+        sharpening.Raise(true);
+        Hold(300);
+        Assert.Equal((0f, 1f, 1f), (Volume(empty[0]), Volume(empty[1]), Volume(polish[1])));
+        sharpening.Raise(false);
+        Assert.Equal(0f, Volume(polish[1]));
+        mode.Value = 0;
+        sharpening.Raise(true);
+        Hold(300);
+        Assert.Equal((0f, 1f), (Volume(polish[1]), Volume(sharpen[1])));
+        Hold(0);
+        Assert.Equal(0f, Volume(empty[1]) + Volume(sharpen[1]));
     }
 }
