@@ -16,6 +16,7 @@ public class RestartButton : MonoBehaviour
     // asset-backed event.
     successFailureEvent.RemoveListener(SuccessEvent);
     successFailureEvent.AddListener(SuccessEvent);
+    confirmationParameters.onConfirm = Restart;
   }
   
   /// <summary>
