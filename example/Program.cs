@@ -16,7 +16,6 @@ static class Program
 
     static readonly IntGameEvent selected = ScriptableObject.CreateInstance<IntGameEvent>();
     static readonly BoolGameEvent successFailure = ScriptableObject.CreateInstance<BoolGameEvent>();
-    static readonly Metal metal = CreateMetal();
     static GameManager Game => Manager<GameManager>.SO;
     static InventoryManager Inventory => Manager<InventoryManager>.SO;
 
@@ -66,14 +65,6 @@ static class Program
         Say("pick " + name);
         item.OnPointerClick(new PointerEventData());
         Host.Frame(FrameTime);
-    }
-
-    static Metal CreateMetal()
-    {
-        var steel = ScriptableObject.CreateInstance<Metal>();
-        steel.CoolingFactor = 10f;
-        steel.ResistanceCurve = new AnimationCurve(new Keyframe(0f, 0.5f), new Keyframe(300f, 1f));
-        return steel;
     }
 
     static GameObject Make(string name, Transform parent = null, params Type[] components)
@@ -129,11 +120,99 @@ static class Program
 
     static void BuildSmithing()
     {
+        var camera = new GameObject("Main Camera", typeof(Camera), typeof(MainCamera)) { tag = "MainCamera" };
+        camera.transform.position = new Vector3(0, 0, -10);
+
+        var hammer = new GameObject("Hammer", typeof(PolygonCollider2D), typeof(Animator), typeof(Hammer));
+        hammer.transform.position = new Vector3(0f, 2f);
+        hammer.GetComponent<PolygonCollider2D>().points = new[] { new Vector2(-.3f, -.15f), new Vector2(.3f, -.15f), new Vector2(.3f, .15f), new Vector2(-.3f, .15f) };
+        hammer.GetComponent<Hammer>().WooshSounds = new[] { AudioClip.Create("Woosh", 22050, 1, 44100, false) };
+        new GameObject("Sparks", typeof(ParticleSystem)).transform.SetParent(hammer.transform);
+        // The project's physics settings: the hammer (layer 0) passes through the Impact marker (layer 1).
+        Physics2D.IgnoreLayerCollision(0, 1);
+
+        var piece = new GameObject("Metal Piece", typeof(MetalPiece), typeof(Flippable), typeof(Draggable), typeof(Rotatable), typeof(MetalPieceSound));
+        piece.GetComponent<MetalPiece>().Metal = Resources.Load<Metal>("Metals/Iron");
+        var validator = piece.GetComponent<MetalPieceValidator>();
+        validator.PerfectScore = .9f;
+        validator.GoodScore = .6f;
+        Host.SetField(validator, "successFailureEvent", successFailure);
+        piece.GetComponent<Flippable>().useKeyboard = true;
+        piece.GetComponent<Draggable>().constraints = new Rect(-3, -1, 4, 2);
+        var rotatable = piece.GetComponent<Rotatable>();
+        Host.SetField(rotatable, "minRotation", -45f);
+        Host.SetField(rotatable, "maxRotation", 45f);
+        Host.SetField(rotatable, "rotationSpeed", 1f);
+        var sound = piece.GetComponent<MetalPieceSound>();
+        sound.cold = sound.medium = sound.warm = new[] { AudioClip.Create("Clang", 22050, 1, 44100, false) };
+
+        var validate = new GameObject("Validate", typeof(RectTransform), typeof(Image), typeof(Button), typeof(ValidateButton));
+        var validateButton = validate.GetComponent<ValidateButton>();
+        Host.SetField(validateButton, "successFailureEvent", successFailure);
+        Host.SetField(validateButton, "gradable", validator);
+        validate.GetComponent<Button>().onClick.AddListener(validateButton.OnClick);
     }
 
-    /// <summary>Plays the anvil until the validator raises success; false if it could not.</summary>
+    static void Press(string button)
+    {
+        Host.PressButton(button);
+        Host.Frame(FrameTime);
+        Host.ReleaseButton(button);
+    }
+
+    /// <summary>Presses the mouse on the piece, moves it by (dx, dy) world units and lets go.</summary>
+    static void Mouse(Transform piece, float dx, float dy, bool drag)
+    {
+        const float pixelsPerUnit = Camera.pixelHeight / 10f;
+        Host.MousePosition = new Vector3(Camera.pixelWidth / 2f, Camera.pixelHeight / 2f);
+        piece.SendMessage("OnMouseDown");
+        Host.MousePosition = new Vector3(Camera.pixelWidth / 2f + dx * pixelsPerUnit, Camera.pixelHeight / 2f + dy * pixelsPerUnit);
+        if (drag) piece.SendMessage("OnMouseDrag");
+        Host.Frame(FrameTime);
+        piece.SendMessage("OnMouseUp");
+    }
+
+    /// <summary>
+    /// Plays the anvil until the validator raises success, false if it could not: on each side, the
+    /// piece is dragged so that the hammer falls along its length, then turned so that the hammer
+    /// falls flat on the tip's slope, then flipped.
+    /// </summary>
     static bool Forge()
     {
-        return false;
+        var piece = Find<MetalPiece>().transform;
+        var hammer = Find<Hammer>();
+        bool? result = null;
+        successFailure.AddListener(success => result = success);
+        for (var i = 0; i < 600 && !Game.Inputs.Gameplay; i++) Host.Frame(FrameTime);
+
+        var hits = 0;
+        void HitUnder(float x, float y)
+        {
+            if (result != null) return;
+            Mouse(piece, -piece.TransformPoint(new Vector3(x, y)).x, 0, true);
+            Press("Hammer Hit");
+            hammer.SendMessage("StartHit");
+            for (var i = 0; i < 120 && !Game.Inputs.Gameplay; i++) Host.Frame(FrameTime);
+            // Lets the camera's shake die down before the next move.
+            Host.Frames(20, FrameTime);
+            Say($"hit {++hits} at {x:F2} on the piece");
+        }
+
+        var spots = new[] { .25f, .75f, 1.25f, 1.75f, 2.35f };
+        for (var side = 0; side < 2 && result == null; side++)
+        {
+            foreach (var x in spots.Concat(spots)) HitUnder(x, .3f);
+            Mouse(piece, 0, -26.57f * Mathf.Deg2Rad, false);
+            Say($"turn to {piece.eulerAngles.z:F1} degrees");
+            HitUnder(2.4f, .4f);
+            HitUnder(2.4f, .4f);
+            Mouse(piece, 0, 26.57f * Mathf.Deg2Rad, false);
+            if (result != null) break;
+            Press("Flip Piece");
+            Say("flip");
+        }
+        var grade = Find<MetalPieceValidator>().Grade;
+        Say(result == true ? $"forged after {hits} hits: grade {grade}" : result == false ? "the piece failed" : "the piece is not done");
+        return result == true;
     }
 }
