@@ -11,7 +11,7 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public enum Ease { Linear, OutQuad, OutBounce }
+    public enum Ease { OutQuad, OutBounce }
 
     public class Tween
     {
@@ -45,7 +45,6 @@ namespace DG.Tweening
         {
             switch (ease)
             {
-                case Ease.Linear: return t;
                 case Ease.OutBounce:
                     if (t < 1 / 2.75f) return 7.5625f * t * t;
                     if (t < 2 / 2.75f) return 7.5625f * (t -= 1.5f / 2.75f) * t + 0.75f;
