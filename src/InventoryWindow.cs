@@ -174,6 +174,7 @@ public class InventoryWindow : MonoBehaviour
 
     public void Disable(int id)
     {
+        foreach (var item in GetItemsForId(id)) item.Disable();
     }
 
     void Empty(bool full = true)
@@ -193,6 +194,7 @@ public class InventoryWindow : MonoBehaviour
 
     public void Enable(int id)
     {
+        foreach (var item in GetItemsForId(id)) item.Enable();
     }
 
     IEnumerable<InventoryWindowItem> GetItemsForId(int id)
