@@ -45,10 +45,9 @@ public class InventoryWindowItem : MonoBehaviour, IBeginDragHandler, IDragHandle
         validationId = id;
         // Grades other than None and Ok get a suffix: Perfect adds "(++)", the rest "(+)".
         GetComponentInChildren<Text>().text = $"{name}{(grade != null && grade != Weapon.Grade.None && grade != Weapon.Grade.Ok ? (grade == Weapon.Grade.Perfect ? " (++)" : " (+)") : "")}";
-        if (grade != null)
+        if (grade > Weapon.Grade.None)
         {
-            // The graphics array starts at grade value 1, so grade None or below is out of range
-            // here.
+            // The graphics array starts at grade value 1; None gets no grade graphics.
             var graphics = gradeGraphics[(int) grade.Value - 1];
             transform.Find("Inner").GetComponent<Image>().sprite = graphics.Background;
             counterTransform.GetComponent<Image>().sprite = graphics.Counter;
