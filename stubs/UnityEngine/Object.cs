@@ -152,13 +152,13 @@ namespace UnityEngine
         public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
 
-        /// <summary>Depth first, this object included; inactive objects are skipped unless asked.</summary>
+        /// <summary>Depth first, this object included; objects set inactive are skipped unless asked, not those under an inactive parent.</summary>
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             var found = new List<T>();
             void Walk(GameObject go)
             {
-                if (!includeInactive && !go.activeInHierarchy) return;
+                if (!includeInactive && !go.activeSelf) return;
                 found.AddRange(go.GetComponents<T>());
                 foreach (var child in go.transform.children.ToArray()) Walk(child.gameObject);
             }
