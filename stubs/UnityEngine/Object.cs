@@ -50,7 +50,7 @@ namespace UnityEngine
         public static T Instantiate<T>(T original) where T : Object
         {
             var go = original as GameObject ?? (original as Component).gameObject;
-            var clone = Engine.Clone(go, out var map);
+            Engine.Clone(go, out var map);
             return (T)map[original];
         }
 
