@@ -39,7 +39,7 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
+        Rect rect;
         public float pixelsPerUnit { get; private set; }
         Vector2 pivot;
 
