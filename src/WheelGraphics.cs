@@ -58,8 +58,6 @@ public class WheelGraphics : MonoBehaviour
         // Scroll distance per second is speed divided by speedRatio; speed 250 with ratio 100
         // moves 2.5 units a second.
         offset += Time.deltaTime * (speed.Value / speedRatio);
-        // Negative speed makes offset negative, and % keeps the sign, so the offset also wraps on
-        // the negative side.
         offset = offset % material.mainTexture.height; // Reset offset to 0 after it goes past the end of the texture. Texture height determines the position of the point where the material repeats.
         // Needs a shader with an _Offset property; ChangeGraphicsSize must have run first, or
         // material is null.

@@ -61,8 +61,8 @@ public class WheelSound : MonoBehaviour
         // Update speed index.
         int oldSpeedIndex = speedIndex;
         // Each step of 250 speed picks the next clip: 0 to 249 gives index 0, 500 gives index 2.
-        // Zero or negative speed gives -1, meaning silence.
-        speedIndex = wheelSpeed.Value > 0 ? (int)(wheelSpeed.Value / 250) : -1;
+        // Past the last clip the last one stays. Zero speed gives -1, meaning silence.
+        speedIndex = wheelSpeed.Value > 0 ? Mathf.Min((int)(wheelSpeed.Value / 250), Mathf.Min(emptyClips.Length, clips.Length) - 1) : -1;
 
         // If it changed, call UpdateSound().
         if (speedIndex != oldSpeedIndex)
@@ -84,8 +84,6 @@ public class WheelSound : MonoBehaviour
         }
         else
         {
-            // Both clip arrays need an entry for every reachable band, or a fast wheel indexes out
-            // of range.
             grindStoneSFX.Crossfade(emptyClips[speedIndex], CrossfadeTime);
             sharpenSFX.Crossfade(clips[speedIndex], CrossfadeTime);
 

@@ -216,6 +216,8 @@ public class SharpeningTests : EngineTest
         Assert.Equal(0f, Volume(polish[1]));
         mode.Value = 0;
         sharpening.Raise(true);
+        Hold(5000);
+        Assert.Equal((1f, 1f), (Volume(empty[3]), Volume(sharpen[3])));
         Hold(300);
         Assert.Equal((0f, 1f), (Volume(polish[1]), Volume(sharpen[1])));
         Hold(0);
