@@ -282,6 +282,21 @@ public class ForgingTests : EngineTest
     }
 
     [Fact]
+    public void HoldingWShowsTheTargetPathAndEItsMinimumPath()
+    {
+        Forge();
+        var outline = piece.GetComponent<PolygonCollider2D>();
+        foreach (var (key, bottom, top) in new[] { ("w", 0f, .5f), ("e", .1f, .4f) })
+        {
+            Host.PressKey(key);
+            Host.Frame();
+            Host.ReleaseKey(key);
+            Assert.Equal(bottom, outline.points.Min(p => p.y), 3);
+            Assert.Equal(top, outline.points.Max(p => p.y), 3);
+        }
+    }
+
+    [Fact]
     public void HeatIsCappedCoolsToTheMinimumAndSetsTheSoundBand()
     {
         Forge();

@@ -167,6 +167,18 @@ public class SharpeningTests : EngineTest
     }
 
     [Fact]
+    public void HoldingWFinishesBothModesWithoutGrinding()
+    {
+        var material = Open("Weapons/Sword/Blade");
+        bool? raised = null;
+        success.AddListener(value => raised = value);
+        Host.PressKey("w");
+        Host.Frame();
+        Assert.Equal((true, Weapon.Grade.Good, 0f), (raised, piece.Grade, speed.Value));
+        Assert.True(Done(material, "_SharpenIntensity")() && Done(material, "_PolishIntensity")());
+    }
+
+    [Fact]
     public void FlippingShowsTheOtherFace()
     {
         var material = Open("Weapons/Sword/Blade");
