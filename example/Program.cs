@@ -128,8 +128,6 @@ static class Program
         hammer.GetComponent<PolygonCollider2D>().points = new[] { new Vector2(-.3f, -.15f), new Vector2(.3f, -.15f), new Vector2(.3f, .15f), new Vector2(-.3f, .15f) };
         hammer.GetComponent<Hammer>().WooshSounds = new[] { AudioClip.Create("Woosh", 22050, 1, 44100, false) };
         new GameObject("Sparks", typeof(ParticleSystem)).transform.SetParent(hammer.transform);
-        // The project's physics settings: the hammer (layer 0) passes through the Impact marker (layer 1).
-        Physics2D.IgnoreLayerCollision(0, 1);
 
         var piece = new GameObject("Metal Piece", typeof(MetalPiece), typeof(Flippable), typeof(Draggable), typeof(Rotatable), typeof(MetalPieceSound));
         piece.GetComponent<MetalPiece>().Metal = Resources.Load<Metal>("Metals/Iron");

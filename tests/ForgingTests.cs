@@ -50,8 +50,6 @@ public class ForgingTests : EngineTest
         result = ScriptableObject.CreateInstance<BoolGameEvent>();
         metal = Resources.Load<Metal>("Metals/Iron");
         blade = Resources.Load<WeaponPart>("Weapons/Sword/Blade");
-        // The project's physics settings: the hammer (layer 0) passes through the Impact marker.
-        Physics2D.IgnoreLayerCollision(0, 1);
         Host.RegisterScene("Smithy", () => { });
         Host.RegisterScene("Smithing", () =>
         {

@@ -1,8 +1,12 @@
 // Stand-in for the engine's 2D physics (UnityEngine): polygon colliders, and Rigidbody2D.Cast,
 // which moves the body's colliders along a direction against the scene's other colliders and
 // reports the exact distance travelled before the polygons touch, nearest hit first.
+// The layer pairs that never meet come from ProjectSettings/Physics2DSettings.json beside the program.
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.Json;
 
 namespace UnityEngine
 {
@@ -15,6 +19,16 @@ namespace UnityEngine
     public static class Physics2D
     {
         internal static readonly HashSet<(int, int)> ignored = new HashSet<(int, int)>();
+
+        static Physics2D() => LoadSettings();
+
+        /// <summary>The project's collision matrix as its settings file gives it.</summary>
+        internal static void LoadSettings()
+        {
+            ignored.Clear();
+            var path = Path.Combine(AppContext.BaseDirectory, "ProjectSettings", "Physics2DSettings.json");
+            foreach (var pair in JsonSerializer.Deserialize<int[][]>(File.ReadAllText(path))) IgnoreLayerCollision(pair[0], pair[1]);
+        }
 
         /// <summary>The project's collision matrix: colliders on these two layers never meet.</summary>
         public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
