@@ -28,12 +28,12 @@ public class ClockwiseComparer : IComparer<Vector2>, IComparer<Vector3>
 		float   angleA        = Mathf.Atan2(diffrenceA.x, diffrenceA.y);
 		float   angleB        = Mathf.Atan2(diffrenceB.x, diffrenceB.y);
 
-		// A larger angle sorts first, which gives the clockwise order.
+		// A smaller angle sorts first, which gives the clockwise order.
 		if (angleA < angleB)
-			return 1;
+			return -1;
 
 		if (angleA > angleB)
-			return -1;
+			return 1;
 
 		// At equal angles the farther point comes first; distinct points never compare as equal
 		// here.

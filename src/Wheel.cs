@@ -182,7 +182,7 @@ public class Wheel : MonoBehaviour
 
             // Clears any running slide first, so two quick mode changes do not fight over the
             // position.
-            DOTween.KillAll(graphics);
+            DOTween.Kill(graphics);
             // Toggles the graphics between x 0 and x 18 over one second; gameplay input returns
             // only when the slide ends.
             graphics.DOMoveX(graphics.position.x <= 0 ? 18 : 0, 1)

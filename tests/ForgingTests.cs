@@ -173,6 +173,8 @@ public class ForgingTests : EngineTest
     public void HammerHitsForgeTheBladeToSuccess()
     {
         Forge();
+        // The hammer's corners, clockwise from the bottom left.
+        Assert.Equal(new[] { new Vector2(-.3f, -.15f), new Vector2(-.3f, .15f), new Vector2(.3f, .15f), new Vector2(.3f, -.15f) }, hammer.Vertices);
         bool? raised = null;
         result.AddListener(success => raised = success);
         var spots = new[] { .25f, .75f, 1.25f, 1.75f, 2.35f };

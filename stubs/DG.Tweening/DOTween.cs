@@ -85,8 +85,6 @@ namespace DG.Tweening
         /// <summary>Ends the target's tweens without completing them.</summary>
         public static int Kill(object target) => tweens.RemoveAll(t => ReferenceEquals(t.target, target));
 
-        public static int KillAll(object target) => Kill(target);
-
         internal static void Step(float deltaTime)
         {
             foreach (var tween in tweens.ToArray())
