@@ -81,15 +81,16 @@ public class InventoryWindowItem : MonoBehaviour, IBeginDragHandler, IDragHandle
 
     public void Disable()
     {
+        if (disabled) return;
         disabled = true;
-        // The current colour is saved so Enable can restore it; calling Enable before Disable
-        // restores the default colour.
+        // The current colour is saved so Enable can restore it; repeated calls keep the first one.
         savedColor = GetComponent<Image>().color;
         GetComponent<Image>().color = new Color(.54f, .54f, .54f, .8f);
     }
 
     public void Enable()
     {
+        if (!disabled) return;
         disabled = false;
         GetComponent<Image>().color = savedColor;
     }
@@ -119,10 +120,10 @@ public class InventoryWindowItem : MonoBehaviour, IBeginDragHandler, IDragHandle
 
     public void OnEndDrag(PointerEventData eventData)
     {
-        if (disabled || validationMode != InventoryWindow.Mode.Drag)
-            return;
         if (dragCopy != null)
             Destroy(dragCopy);
+        if (disabled || validationMode != InventoryWindow.Mode.Drag)
+            return;
         // A drag is taken as a selection wherever it ends.
         Select();
     }

@@ -16,8 +16,10 @@ public class MainCamera : MonoBehaviour
         if (shakeIntensity > 0)
         {
             Vector2 shake = Random.insideUnitCircle;
-            transform.position = basePosition + new Vector3(shake.x, shake.y, basePosition.z) * shakeIntensity;
+            transform.position = basePosition + new Vector3(shake.x, shake.y, 0) * shakeIntensity;
             shakeIntensity -= shakeDecay;
+            if (shakeIntensity <= 0)
+                transform.position = basePosition;
         }
     }
 

@@ -119,6 +119,8 @@ public class Piece : AGradable {
     {
         if (!Manager<GameManager>.SO.Inputs.Gameplay)
         {
+            if (isSharpening)
+                sharpeningEvent.Raise (false);
             isSharpening = false;
             return;
         }

@@ -42,7 +42,7 @@ public class WheelSound : MonoBehaviour
     private void Awake()
     {
         // Set output group
-        outputAudioMixerGroup = outputAudioMixerGroup ?? Manager<GameManager>.SO.SFXMixerGroup;
+        outputAudioMixerGroup = outputAudioMixerGroup != null ? outputAudioMixerGroup : Manager<GameManager>.SO.SFXMixerGroup;
 
         // Add the audio source compoents.
         grindStoneSFX = gameObject.AddComponent<DualAudioSource>();

@@ -195,7 +195,14 @@ public class ForgingTests : EngineTest
         Assert.True(raised);
         Assert.Equal(Weapon.Grade.Good, validator.Grade);
         Assert.True(hammer.GetComponentInChildren<ParticleSystem>().isPlaying);
-        Assert.NotEqual(new Vector3(0, 0, -10), GameObject.Find("Main Camera").transform.position);
+        // A strike shakes the camera, which then comes back to where it stood.
+        var camera = GameObject.Find("Main Camera").transform;
+        Press("Hammer Hit");
+        hammer.SendMessage("StartHit");
+        Host.Frames(14);
+        Assert.NotEqual(new Vector3(0, 0, -10), camera.position);
+        Host.Frames(30);
+        Assert.Equal(new Vector3(0, 0, -10), camera.position);
     }
 
     [Fact]
