@@ -24,9 +24,9 @@ public class GiveItem : Command
 				new WeaponPartResult
 				{
 					Template         = weaponPart,
-					SmithingGrade    = (grade > 0) ? grade : Weapon.Grade.Good,
+					SmithingGrade    = (grade > Weapon.Grade.None) ? grade : Weapon.Grade.Good,
 					SharpeningGrade  = beforeSharpening ? Weapon.Grade.None
-														: (grade > 0) ? grade : Weapon.Grade.Good,
+														: (grade > Weapon.Grade.None) ? grade : Weapon.Grade.Good,
 				}
 			);
 		Continue();

@@ -35,7 +35,7 @@ public class IfHasWeaponPart : Condition
 
 		string summary = "Has: " + weaponPart.PartName;
 		// Any adds no suffix to the summary.
-		if (state > 0)
+		if (state > State.Any)
 		{
 			summary += " (" + ((state == State.Sharpened) ?	"Sharpened"
 														  :	"Smithed")
@@ -58,7 +58,7 @@ public class IfHasWeaponPart : Condition
 		{
 			case State.Smithed:
 				// Smithed means smithed but not yet sharp, so a sharpened part fails this check.
-				return (part.SmithingGrade > 0) && (part.IsSharp == false);
+				return (part.SmithingGrade > Weapon.Grade.None) && (part.IsSharp == false);
 			case State.Sharpened:
 				return part.IsSharp;
 			default:

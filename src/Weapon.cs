@@ -21,7 +21,7 @@ public class Weapon : ScriptableObject
 
 		// Each template part needs a matching inventory part with a sharpening grade above None;
 		// an empty Parts array makes this true.
-		return Parts.All(templatePart => inInventory.Any(part => (part.Template == templatePart) && (part.SharpeningGrade > 0)));
+		return Parts.All(templatePart => inInventory.Any(part => (part.Template == templatePart) && (part.SharpeningGrade > Weapon.Grade.None)));
 	}
 
 	public WeaponPartResult[] GetPartsFromInventory()
