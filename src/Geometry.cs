@@ -30,12 +30,12 @@ public static class Geometry
 
             for (int i = 1, l = paths.Count; i < l; i++)
             {
-                double tmp = Clipper.Area(paths[i]);
+                double pathArea = Clipper.Area(paths[i]);
 
-                if (System.Math.Abs(tmp) > area)
+                if (System.Math.Abs(pathArea) > area)
                 {
                     indexOfLargest = i;
-                    area = System.Math.Abs(tmp);
+                    area = System.Math.Abs(pathArea);
                 }
             }
 

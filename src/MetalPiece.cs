@@ -106,14 +106,13 @@ public class MetalPiece : MonoBehaviour
     }
 
     public void Heat() {
-        var metal = Metal;
         // Reheating adds a third of the temperature amplitude and never goes past MaxTemperature.
-        CurrentTemperature.Value = Mathf.Min(Metal.MaxTemperature, CurrentTemperature.Value + (metal.TemperatureAmplitude / 3f));
+        CurrentTemperature.Value = Mathf.Min(Metal.MaxTemperature, CurrentTemperature.Value + (Metal.TemperatureAmplitude / 3f));
         // The fill gradient shader needs the current bounds, so these are refreshed whenever the
         // piece is heated.
         shapeRenderer.FillMaterial.SetVector("_Translation", -shape.ShapeData.bounds.min);
         shapeRenderer.FillMaterial.SetVector("_Size", shape.ShapeData.bounds.size / 2f);
-        shapeRenderer.FillMaterial.SetFloat("_GradientStop", Mathf.InverseLerp(metal.MinTemperature, metal.MaxTemperature, CurrentTemperature.Value));
+        shapeRenderer.FillMaterial.SetFloat("_GradientStop", Mathf.InverseLerp(Metal.MinTemperature, Metal.MaxTemperature, CurrentTemperature.Value));
     }
 
     public void ResetPosition() {

@@ -245,10 +245,10 @@ public class Piece : AGradable {
 
         private float validationRatio;
 
-        public Sides (int s, float initValue, float validation = 0.15f)
+        public Sides (int size, float initValue, float validation = 0.15f)
         {
             validationRatio = validation;
-            Size = s;
+            Size = size;
             heads = Enumerable.Repeat (initValue, Size).ToList ();
             tails = Enumerable.Repeat (initValue, Size).ToList ();
             Current = heads;
@@ -259,13 +259,13 @@ public class Piece : AGradable {
 
         public void Flip ()
         {
-            var c = Current;
-            var a = CurrentOK;
+            var current = Current;
+            var currentOK = CurrentOK;
 
             Current = Other;
             CurrentOK = OtherOK;
-            Other = c;
-            OtherOK = a;
+            Other = current;
+            OtherOK = currentOK;
         }
 
         public void UpdateCurrentOK ()

@@ -19,8 +19,8 @@ public class WheelModeButton : MonoBehaviour
 
     private void Configure(object argument)
     {
-        var an = argument as WeaponPartResult?;
-        if (an != null && !an.Value.Template.MustBeSharpened)
+        var result = argument as WeaponPartResult?;
+        if (result != null && !result.Value.Template.MustBeSharpened)
         {
             Destroy(gameObject);
         }
