@@ -22,19 +22,16 @@ namespace UnityEngine
 
         static Physics2D() => LoadSettings();
 
-        /// <summary>The project's collision matrix as its settings file gives it.</summary>
+        /// <summary>The project's collision matrix as its settings file gives it: colliders on a listed pair of layers never meet.</summary>
         internal static void LoadSettings()
         {
             ignored.Clear();
             var path = Path.Combine(AppContext.BaseDirectory, "ProjectSettings", "Physics2DSettings.json");
-            foreach (var pair in JsonSerializer.Deserialize<int[][]>(File.ReadAllText(path))) IgnoreLayerCollision(pair[0], pair[1]);
-        }
-
-        /// <summary>The project's collision matrix: colliders on these two layers never meet.</summary>
-        public static void IgnoreLayerCollision(int layer1, int layer2)
-        {
-            ignored.Add((layer1, layer2));
-            ignored.Add((layer2, layer1));
+            foreach (var pair in JsonSerializer.Deserialize<int[][]>(File.ReadAllText(path)))
+            {
+                ignored.Add((pair[0], pair[1]));
+                ignored.Add((pair[1], pair[0]));
+            }
         }
 
         internal static bool Collide(Collider2D a, Collider2D b) => !ignored.Contains((a.gameObject.layer, b.gameObject.layer));
